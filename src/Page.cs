@@ -944,12 +944,13 @@ namespace Brironix.UISigma.Layout
 
         protected int SetBindersPosition(string controlId, object binderObject)
         {
-            int pos = controlId.LastIndexOf("$ctl") + 4;
-            int endPos = controlId.IndexOf("$", pos);
-            if (endPos == -1 || pos == -1)
+            int pos = controlId.LastIndexOf("$ctl");
+            int endPos = (pos == -1) ? -1 : controlId.IndexOf("$", pos + 4);
+            if (endPos == -1)
             {
                 return 0;
             }
+            pos += 4;
             int position = Convert.ToInt32(controlId.Substring(pos, endPos - pos)) - 2;
             ItemBinder bd = (ItemBinder)binderObject;
             controlId = controlId.Substring(0, pos - 4);

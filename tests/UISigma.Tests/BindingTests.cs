@@ -207,5 +207,15 @@ namespace Brironix.UISigma.Tests {
 			objBinderList["bndLines"].Bind(new SortedList());
 			Assert.Equal("C1,,C3,,", Codes());
 		}
+
+		[Theory]
+		[InlineData("grdLines$ctl03$grdSub$ctl04$txtPart")]
+		[InlineData("ctl00$Main$grdLines$ctl03$grdSub$ctl04$txtPart")]
+		public void BinderPositionsFollowTheRowOfTheControl(string strUniqueID) {
+			new ItemBinder(objBinderList, "bndSub", objBinderList["bndLines"], LoadModel("Sub", 3));
+			Assert.Equal(2, SetBindersPosition(strUniqueID, objBinderList["bndSub"]));
+			Assert.Equal(2, objBinderList.GetPosition("bndSub"));
+			Assert.Equal(1, objBinderList.GetPosition("bndLines"));
+		}
 	}
 }
