@@ -14,16 +14,13 @@
 		ItemSet objModel = (ItemSet)Session[strDataID];
 		if (objModel == null)
 		{
-			XmlDocument objDocument = (XmlDocument)Session["document"];
-			if (objDocument == null)
-			{
-				objDocument = new XmlDocument();
-				objDocument.Load(Server.MapPath("App_Data/Order.xml"));
-				Session["document"] = objDocument;
-			}
 			XmlDataStorage objStorage = (XmlDataStorage)Session["storage"];
 			if (objStorage == null)
+			{
+				XmlDocument objDocument = new XmlDocument();
+				objDocument.Load(Server.MapPath("App_Data/Order.xml"));
 				Session["storage"] = objStorage = new XmlDataStorage(objDocument);
+			}
 			objModel = new ItemSet(objStorage);
 			objModel.ScaCall(this, strDataID, strDataID, intPageSize, 1, new ManagerConfig());
 			objModel.ScaBind(objModel, strDataID);

@@ -64,6 +64,7 @@ namespace Brironix.UISigma.Behaviour {
 			ItemBinder objBinder = this[strName];
 			if (objBinder.Position < objBinder.ItemSets.Count)
 				objBinder.ItemSets.RemoveAt(objBinder.Position);
+			// Brings the position back within the item sets left.
 			objBinder.Position = objBinder.Position;
 		}
 

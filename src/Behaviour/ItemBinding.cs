@@ -8,7 +8,7 @@ namespace Brironix.UISigma.Behaviour {
 		internal object m_objControl;
 		internal string m_strItemName;
 
-		public ItemBinding(ItemBinder objParent, string strExpression, object objControl, string strItemName) {
+		internal ItemBinding(ItemBinder objParent, string strExpression, object objControl, string strItemName) {
 			m_objParent = objParent;
 			m_strExpression = strExpression;
 			m_objControl = objControl;

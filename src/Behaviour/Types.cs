@@ -43,7 +43,7 @@ namespace Brironix.UISigma.Behaviour {
 		private int m_intCurrentPage;
 		private int m_intPageCount;
 
-		public PagingInfo(int intPageSize, int intCurrentPage, int intPageCount) {
+		internal PagingInfo(int intPageSize, int intCurrentPage, int intPageCount) {
 			m_intPageSize = intPageSize;
 			m_intCurrentPage = intCurrentPage;
 			m_intPageCount = intPageCount;
