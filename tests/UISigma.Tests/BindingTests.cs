@@ -104,6 +104,7 @@ namespace Brironix.UISigma.Tests {
 				txtQuery.Text = "a|b|c";
 				grdQuery.FormGridFromTable();
 				grdQuery.DataBind();
+				grdQuery.DataBind();
 			};
 			Run("");
 			Assert.Equal(5, grdQuery.Columns.Count);
