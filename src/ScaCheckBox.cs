@@ -19,12 +19,13 @@ namespace Brironix.UISigma.Layout
 		public bool ReadOnly {
 			set {
 				m_blnReadOnly = value;
-				// Each assignment of true appends the reset script again to any existing onclick.
+				// Each assignment of true appends the reset script again to any existing onclick;
+				// false removes it.
 				if (Attributes["onclick"] == null) {
 					Attributes["onclick"] = m_blnReadOnly ? "this.firstChild.checked = this.firstChild.defaultChecked;" : "";
 				}
 				else {
-					Attributes["onclick"] += m_blnReadOnly ? "this.firstChild.checked = this.firstChild.defaultChecked;" : "";
+					Attributes["onclick"] = m_blnReadOnly ? Attributes["onclick"] + "this.firstChild.checked = this.firstChild.defaultChecked;" : Attributes["onclick"].Replace("this.firstChild.checked = this.firstChild.defaultChecked;", "");
 				}
 			}
 			get {

@@ -65,6 +65,10 @@ namespace Brironix.UISigma.Tests {
 			Assert.Contains("selectRow(parentElementN(this, 12))", strHtml);
 			Assert.DoesNotContain("fireCheckBoxEvent", strHtml);
 			Assert.Contains("this.firstChild.checked = this.firstChild.defaultChecked;", strHtml);
+			chkGrid.ReadOnly = false;
+			strHtml = Render(chkGrid);
+			Assert.Contains("fireCheckBoxEvent", strHtml);
+			Assert.DoesNotContain("this.firstChild.checked = this.firstChild.defaultChecked;", strHtml);
 		}
 
 		[Fact]
