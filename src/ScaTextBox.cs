@@ -43,10 +43,10 @@ namespace Brironix.UISigma.Layout {
 					switch (_valueCase)
 					{
 						case ValueCase.Upper:
-							base.Text = value.ToUpper();
+							base.Text = value == null ? null : value.ToUpper();
 							break;
 						case ValueCase.Lower:
-							base.Text = value.ToLower();
+							base.Text = value == null ? null : value.ToLower();
 							break;
 						case ValueCase.NoConstraint:
 							base.Text = value;
