@@ -572,12 +572,12 @@ namespace Brironix.UISigma.Layout
                 httpreq.ContentLength = Encoding.UTF8.GetByteCount(str);
                 httpreq.UserAgent = objParams["useragent"];
 
-                StreamWriter writer;
                 try
                 {
-                    writer = new StreamWriter(httpreq.GetRequestStream());
-                    writer.Write(str);
-                    writer.Close();
+                    using (StreamWriter writer = new StreamWriter(httpreq.GetRequestStream()))
+                    {
+                        writer.Write(str);
+                    }
                 }
                 catch
                 {
@@ -1190,7 +1190,7 @@ namespace Brironix.UISigma.Layout
 
 				if (arrDataStorage.Length > 2)
 				{
-					if (arrDataStorage[2].IndexOf(strId) == -1)
+					if ((";" + arrDataStorage[2]).IndexOf(";" + strId + ";") == -1)
 					{
 						arrDataStorage[2] = arrDataStorage[2] + strId + ";";
 					}
@@ -1211,7 +1211,7 @@ namespace Brironix.UISigma.Layout
 				string strId = ctrl.ClientID;
 				HtmlInputHidden __InitiallyCollapsed = this.FindControl("__InitiallyCollapsed") as HtmlInputHidden;
 
-				if (__InitiallyCollapsed.Value.IndexOf(strId) == -1)
+				if ((";" + __InitiallyCollapsed.Value).IndexOf(";" + strId + ";") == -1)
 				{
 					__InitiallyCollapsed.Value = __InitiallyCollapsed.Value + strId + ";";
 					return SetBlockTitleCollapsed(ctrl);
