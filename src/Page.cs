@@ -678,7 +678,7 @@ namespace Brironix.UISigma.Layout
 		protected string ComposeTitle(string strName)
         {
 			NameValueCollection objUrlParams = this.QueryString(this.Request);
-            RscData res = ((ItemSet)objBinderList.GetFirstFoundModel()).FindRscData();
+            RscData res = objBinderList.GetFirstFoundModel().FindRscData();
 			string title = res.GetByRef("SY", RscType.BehaviourMessage, "UIBEHAVIOUR", objUrlParams["usrlan"], 24);
 			string smallTitle = res.GetByRef("SY", RscType.BehaviourMessage, "UIBEHAVIOUR", objUrlParams["usrlan"], 25);
 			
@@ -936,7 +936,7 @@ namespace Brironix.UISigma.Layout
 			{
 				SortedList bindTable = (SortedList)DataBinder.Eval(((DataGridItem)container).DataItem,tableName);
                 IItemBinder parent = objBinderList[binderName];
-                while (parent.Parent != null && (object)parent.Parent != (object)objBinderList)
+                while (parent.Parent != null && parent.Parent != objBinderList)
                     parent = parent.Parent as IItemBinder;
 				((IBindItem)parent).Bind((SortedList)bindTable.Clone());
 			}

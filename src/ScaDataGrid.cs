@@ -84,9 +84,9 @@ namespace Brironix.UISigma.Layout {
 		}
 	
 		public HtmlControl CreateTotalLabel(int intPageCount) {
-			HtmlControl objLabel = new HtmlGenericControl("SPAN");
+			HtmlGenericControl objLabel = new HtmlGenericControl("SPAN");
 			objLabel.Attributes["class"] = "cnGridPagesTotal";
-			((HtmlGenericControl)objLabel).InnerHtml = Page.objBinderList.GetFirstFoundModel().GetStrTotal() + ": <B>"+intPageCount.ToString()+"</B>";
+			objLabel.InnerHtml = Page.objBinderList.GetFirstFoundModel().GetStrTotal() + ": <B>"+intPageCount.ToString()+"</B>";
 			return objLabel;
 		}
 	
@@ -195,7 +195,7 @@ namespace Brironix.UISigma.Layout {
 						txtQuery.Text = string.Join("|", values);
 					}
 				}
-				string label = (string)Page.lstControls[Page.lstControls[((IControl)(object)classificationTable).Name]];
+				string label = (string)Page.lstControls[Page.lstControls[((IControl)classificationTable).Name]];
 				((Label)Page.FindControl(label)).Text = (string)classificationTable.ExtendedProperties["QueryDescription"];
 			}
 		}
@@ -207,10 +207,10 @@ namespace Brironix.UISigma.Layout {
 		public void MovePage(object sender, EventArgs e) {
 			string strItemData = (string)((DataTable)DataSource).ExtendedProperties["DataID"];
 			PagingInfo info = GetPageInfo();
-			((ItemSet)m_binding.Parent.Model).ScaCall(
-				(ILayoutContainer)(object)((System.Web.UI.Control)sender).Page, strItemData, strItemData, 
+			m_binding.Parent.Model.ScaCall(
+				(ILayoutContainer)((System.Web.UI.Control)sender).Page, strItemData, strItemData, 
 				info.PageSize, Convert.ToInt32(((Button) sender).CommandArgument), new ManagerConfig());
-			((ItemSet)m_binding.Parent.Model).ScaBind((ItemSet)m_binding.Parent.Model, strItemData);
+			m_binding.Parent.Model.ScaBind(m_binding.Parent.Model, strItemData);
 			m_binding.Parent.Bind(new System.Collections.SortedList());
 		}
 	}

@@ -20,7 +20,7 @@ namespace Brironix.UISigma.Layout
 		/// </summary>
 		public void ChangeStyles(Label objControl) {
 			this.HeaderText = (objControl.Visible) ? objControl.Text : "";
-			this.Visible =  (bool) ((ScaDataGrid) Owner).Page.GetProperty(ControlName, "Visible", (object)false);
+			this.Visible =  (bool) ((ScaDataGrid) Owner).Page.GetProperty(ControlName, "Visible", false);
 			// A zero-percent width marks the column as hidden through the grHidden style.
 			if (this.ItemStyle.Width == Unit.Percentage(0)) {
 				this.ItemStyle.CssClass = this.HeaderStyle.CssClass = "grHidden";
