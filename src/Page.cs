@@ -740,11 +740,11 @@ namespace Brironix.UISigma.Layout
 
         protected System.Web.UI.WebControls.DataGrid GetContainigGrid(String objTest)
         {
-            Object str = lstControls[objTest];
-            if (str == null || (str.GetType() == typeof(System.Web.UI.WebControls.DataGrid)) || str.GetType().IsSubclassOf(typeof(System.Web.UI.WebControls.DataGrid)))
-                return (System.Web.UI.WebControls.DataGrid)str;
+            Object objContainer = lstControls[objTest];
+            if (objContainer == null || (objContainer.GetType() == typeof(System.Web.UI.WebControls.DataGrid)) || objContainer.GetType().IsSubclassOf(typeof(System.Web.UI.WebControls.DataGrid)))
+                return (System.Web.UI.WebControls.DataGrid)objContainer;
             else
-                return GetContainigGrid((string)str);
+                return GetContainigGrid((string)objContainer);
         }
 
         protected System.Web.UI.WebControls.DataGrid GetContainigGrid(Control objTest)

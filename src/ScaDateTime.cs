@@ -58,22 +58,22 @@ namespace Brironix.UISigma.Layout {
 		}
 
 		public virtual bool LoadPostData(string postDataKey, NameValueCollection postCollection) {
-			string strValue1 = Text;
-			string strValue2 = postCollection[postDataKey];
+			string strCurrent = Text;
+			string strPosted = postCollection[postDataKey];
 			
 			// An empty post clears the value and reports a change only when something was there
 			// before.
-			if (strValue2 == "") {
-				Text = strValue2;
-				return strValue1 != "";
+			if (strPosted == "") {
+				Text = strPosted;
+				return strCurrent != "";
 			}
 			try {
 				// An empty current value compares as DateTime.MinValue, so any valid posted date
 				// counts as a change.
-				DateTime dtmValue1 = (strValue1 != "") ? GetDateTime(ItemType, Text) : DateTime.MinValue;
-				DateTime dtmValue2 = DateTime.ParseExact(strValue2, Format, ((Page) Page).DateTimeInfo);
-				if (dtmValue1 != dtmValue2) {
-					Text = GetInternalString(ItemType, dtmValue2);
+				DateTime dtmCurrent = (strCurrent != "") ? GetDateTime(ItemType, Text) : DateTime.MinValue;
+				DateTime dtmPosted = DateTime.ParseExact(strPosted, Format, ((Page) Page).DateTimeInfo);
+				if (dtmCurrent != dtmPosted) {
+					Text = GetInternalString(ItemType, dtmPosted);
 					return true;
 				}
 			}
@@ -96,19 +96,19 @@ namespace Brironix.UISigma.Layout {
 			} catch {
 			}
 
-			string minValue = Attributes["validValue"];
-			if (minValue != null) {
+			string validValue = Attributes["validValue"];
+			if (validValue != null) {
 				try {
-					DateTime minDate = GetDateTime(ItemType, minValue);
-					Attributes["validValue"] = minDate.ToString(Format, ((Page)Page).DateTimeInfo);
+					DateTime validDate = GetDateTime(ItemType, validValue);
+					Attributes["validValue"] = validDate.ToString(Format, ((Page)Page).DateTimeInfo);
 				} catch {
 				}
 			}
 			Attributes["CanBeEmpty"] = m_strCanBeEmpty;
 			base.Render(output);
 			Text = origValue;
-			if (minValue != null)
-				Attributes["validValue"] = minValue;
+			if (validValue != null)
+				Attributes["validValue"] = validValue;
 		}
 	}
 }
