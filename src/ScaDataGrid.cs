@@ -52,13 +52,13 @@ namespace Brironix.UISigma.Layout {
 				// A single page clears the pager and shows nothing.
 				if (info != null && info.PageCount > 1) {
 					// compose new control div
-					int iPagesVisible = (PagesVisible > 1) ? PagesVisible - 1 : PagesVisible;		// what is first visible page
+					int iPageStep = (PagesVisible > 1) ? PagesVisible - 1 : PagesVisible;		// step from one window's first page to the next
 					// Example: PagesVisible 5 gives step 4; current page 6 gives first page
 					// ((6-1)/4)*4+1 = 5, showing 5 to 9.
-					int iFirstPage = (((info.CurrentPage - 1) / iPagesVisible) * iPagesVisible) + 1;	// calculated number of first visible page
+					int iFirstPage = (((info.CurrentPage - 1) / iPageStep) * iPageStep) + 1;	// calculated number of first visible page
 					// "<<" is enabled only past the first window and jumps to the page before the
 					// window start.
-					bool blnEnabled = info.CurrentPage > iPagesVisible;
+					bool blnEnabled = info.CurrentPage > iPageStep;
 					holder.Controls.Add(CreateButton("<<", blnEnabled ? "cnGridButtonBB" : "cnGridButtonBBd", blnEnabled, true, (iFirstPage-1).ToString()));
 					blnEnabled = info.CurrentPage != 1;
 					holder.Controls.Add(CreateButton("<", blnEnabled ? "cnGridButtonB" : "cnGridButtonBd", blnEnabled, true, (info.CurrentPage-1).ToString()));
